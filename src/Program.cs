@@ -41,10 +41,9 @@ namespace MiriVex
                             continue;
                         else if (String.Compare(args[i], 0, "/Log=", 0, 5, true) == 0)
                         {
-                            string s_Arg = args[i];
                             // Everything after "/Log=" is kept, e.g. "/Log=c:\temp\a.log" gives
                             // "c:\temp\a.log"; an empty value gives an empty path.
-                            strLogFile = s_Arg.Substring(5);
+                            strLogFile = args[i].Substring(5);
                         }
                         else if (String.Compare(args[i], "/verbose", true) == 0)
                             bVerbose = true;
@@ -103,15 +102,13 @@ namespace MiriVex
                             continue;
                         else if (String.Compare(args[i], 0, "/Dir=", 0, 5, true) == 0)
                         {
-                            string s_Arg = args[i];
                             // Prefix match is case-insensitive, so "/dir=" is accepted the same as
                             // "/Dir=".
-                            strDestinationDir = s_Arg.Substring(5);
+                            strDestinationDir = args[i].Substring(5);
                         }
                         else if (String.Compare(args[i], 0, "/Log=", 0, 5, true) == 0)
                         {
-                            string s_Arg = args[i];
-                            strLogFile = s_Arg.Substring(5);
+                            strLogFile = args[i].Substring(5);
                         }
                         else if (String.Compare(args[i], "/Overwrite", true) == 0)
                             bOverwrite = true;
